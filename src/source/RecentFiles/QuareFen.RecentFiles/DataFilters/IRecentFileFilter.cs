@@ -1,0 +1,9 @@
+using QuareFen.Core.Contracts.Interfaces;
+
+namespace QuareFen.RecentFiles.DataFilters
+{
+    public interface IRecentFileFilter : ISupportedExtensions
+    {
+        string Category { get; }
+    }
+}
