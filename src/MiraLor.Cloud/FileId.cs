@@ -1,0 +1,3 @@
+namespace MiraLor.Cloud;
+
+public record FileId(string Account, string Key);

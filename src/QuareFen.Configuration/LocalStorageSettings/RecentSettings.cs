@@ -1,0 +1,6 @@
+namespace QuareFen.Configuration.LocalStorageSettings;
+
+public class RecentSettings
+{
+    public string JsonData { get; set; }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace QuareFen.Core.Contracts.Interfaces;
+
+public interface IDateTimeProvider
+{
+    DateTime UtcNow { get; }
+}

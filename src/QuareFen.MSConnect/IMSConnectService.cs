@@ -1,0 +1,8 @@
+using OfficeSuite.MSConnect;
+
+namespace QuareFen.MSConnect;
+
+public interface IMSConnectService
+{
+    MSConnectApi Api { get; }
+}

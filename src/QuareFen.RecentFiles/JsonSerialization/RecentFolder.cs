@@ -1,0 +1,8 @@
+using System;
+
+namespace QuareFen.RecentFiles.JsonSerialization;
+
+[Serializable]
+public class RecentFolder
+{
+}

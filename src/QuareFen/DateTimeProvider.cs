@@ -1,0 +1,9 @@
+using System;
+using QuareFen.Core.Contracts.Interfaces;
+
+namespace QuareFen;
+
+public class DateTimeProvider : IDateTimeProvider
+{
+    public DateTime UtcNow => DateTime.UtcNow;
+}

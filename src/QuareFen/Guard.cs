@@ -1,0 +1,14 @@
+using System;
+
+namespace QuareFen;
+
+public static class Guard
+{
+    public static void ArgumentIsNotNull(object argument, string argumentName)
+    {
+        if (argument == null)
+        {
+            throw new ArgumentNullException(argumentName);
+        }
+    }
+}

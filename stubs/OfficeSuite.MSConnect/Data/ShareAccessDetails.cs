@@ -1,0 +1,7 @@
+// Stand-in for the MSConnect cloud service and its client library, which can't be had here.
+namespace OfficeSuite.MSConnect.Data;
+
+public class ShareAccessDetails
+{
+    public string Access { get; set; }
+}
