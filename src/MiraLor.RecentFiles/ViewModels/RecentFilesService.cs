@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
+using System.Text.Json.Serialization.Metadata;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -397,7 +398,7 @@ namespace MiraLor.RecentFiles.ViewModels
             return msConnectService.Api.ListFavorites(User.Account, User.Token, options, extensions, lastUpdate ?? 0, ct);
         }
 
-        private static T GetOrDefault<T>(string jsonData, System.Text.Json.Serialization.Metadata.JsonTypeInfo<T> typeInfo) where T : new()
+        private static T GetOrDefault<T>(string jsonData, JsonTypeInfo<T> typeInfo) where T : new()
         {
             if (!string.IsNullOrEmpty(jsonData))
             {
