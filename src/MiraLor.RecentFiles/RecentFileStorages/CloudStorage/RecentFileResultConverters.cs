@@ -7,14 +7,12 @@ public static class RecentFileResultConverters
 {
     public static CloudFavoriteFile ToCloudFavoriteFile(this FavoriteFileResult favoriteFile)
     {
-        var fileResult = ToCloudFile(favoriteFile.FileResult);
-        return new CloudFavoriteFile { Created = favoriteFile.Created, OwnerName = favoriteFile.Owner?.Name, File = fileResult };
+        return new CloudFavoriteFile { Created = favoriteFile.Created, OwnerName = favoriteFile.Owner?.Name, File = ToCloudFile(favoriteFile.FileResult) };
     }
 
     public static CloudRecentFile ToCloudRecentFile(this RecentFileResult recentFile)
     {
-        var fileResult = ToCloudFile(recentFile.Result);
-        return new CloudRecentFile { OwnerName = recentFile.Owner?.Name, File = fileResult, Date = recentFile.Date, Favorite = recentFile.Favorite.HasValue };
+        return new CloudRecentFile { OwnerName = recentFile.Owner?.Name, File = ToCloudFile(recentFile.Result), Date = recentFile.Date, Favorite = recentFile.Favorite.HasValue };
     }
 
     public static CloudFile ToCloudFile(this FileResult fileResult)
